@@ -1,0 +1,296 @@
+// Stand-in for the Unity engine (UnityEngine, UnityEngine.UI, UnityEngine.SceneManagement), not Unity:
+// only the members that the game's scripts and the example call, running the scripts as the engine
+// does. Engine.Run and SceneManager.builders are the stand-in's own, for the host that plays Unity.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using UnityEngine.SceneManagement;
+
+namespace UnityEngine {
+
+	public class Object {
+
+		public static void Destroy (GameObject obj) {
+			obj.destroyed = true;
+			GameObject.scene.Remove (obj);
+		}
+
+		public static GameObject Instantiate (GameObject original) {
+			var copy = new GameObject (original.name + "(Clone)") { activeSelf = original.activeSelf };
+			foreach (var c in original.components) {
+				copy.Attach (c.Copy ());
+			}
+			return copy;
+		}
+
+		public static T[] FindObjectsOfType<T> () where T : class {
+			return GameObject.scene.Where (o => o.activeSelf).SelectMany (o => o.components.Prepend<object> (o)).OfType<T> ().ToArray ();
+		}
+	}
+
+	public class GameObject : Object {
+
+		internal static List<GameObject> scene = new List<GameObject> ();
+		internal List<Component> components = new List<Component> ();
+		internal bool destroyed;
+		public string name;
+		public bool activeSelf = true;
+
+		// A prefab is made with inScene false: it stays out of the scene until it is instantiated.
+		public GameObject (string name, bool inScene = true) {
+			this.name = name;
+			if (inScene) {
+				scene.Add (this);
+			}
+		}
+
+		public GameObject gameObject { get { return this; } }
+
+		public T AddComponent<T> () where T : Component, new () {
+			return (T)Attach (new T ());
+		}
+
+		internal Component Attach (Component c) {
+			c.gameObject = this;
+			components.Add (c);
+			Wake ();
+			return c;
+		}
+
+		public T GetComponent<T> () where T : class {
+			return GetComponents<T> ().FirstOrDefault ();
+		}
+
+		public T[] GetComponents<T> () where T : class {
+			return destroyed ? new T[0] : components.OfType<T> ().ToArray ();
+		}
+
+		public void SetActive (bool value) {
+			activeSelf = value;
+			Wake ();
+		}
+
+		// Awake goes to each script once, when its object is active in the scene, and not while a
+		// scene is being built: its fields are wired first, as Unity reads a scene file.
+		internal void Wake () {
+			if (!activeSelf || !scene.Contains (this) || SceneManager.building) {
+				return;
+			}
+			foreach (var b in GetComponents<MonoBehaviour> ().Where (b => !b.awoken)) {
+				b.awoken = true;
+				b.SendMessage ("Awake");
+			}
+		}
+
+		public static GameObject Find (string name) {
+			return scene.Find (o => o.activeSelf && o.name == name);
+		}
+	}
+
+	public class Component : Object {
+
+		public GameObject gameObject;
+
+		public string name { get { return gameObject.name; } }
+
+		internal Component Copy () {
+			return (Component)MemberwiseClone ();
+		}
+	}
+
+	public class MonoBehaviour : Component {
+
+		internal bool awoken, started;
+
+		internal bool alive { get { return !gameObject.destroyed && gameObject.activeSelf; } }
+
+		// Messages are methods found by name, private ones too; what they throw is logged, and the
+		// frame goes on.
+		public void SendMessage (string methodName, object value = null) {
+			try {
+				GetType ().GetMethod (methodName, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)?.Invoke (this, value == null ? null : new[] { value });
+			} catch (TargetInvocationException e) {
+				Debug.LogError (methodName + ": " + e.InnerException.Message);
+			}
+		}
+
+		public void Invoke (string methodName, float time) {
+			InvokeRepeating (methodName, time, 0);
+		}
+
+		public void InvokeRepeating (string methodName, float time, float repeatRate) {
+			Engine.invokes.Add (new Engine.Call { target = this, method = methodName, due = Time.time + time, repeat = repeatRate });
+		}
+
+		public void StartCoroutine (IEnumerator routine) {
+			if (routine.MoveNext ()) {
+				Engine.routines.Add (Tuple.Create (this, routine));
+			}
+		}
+	}
+
+	// The stand-in's own: runs frames of a fixed length, as the engine's player loop does.
+	public static class Engine {
+
+		public const float frameLength = 0.02f;
+		internal class Call { public MonoBehaviour target; public string method; public float due, repeat; }
+		internal static List<Call> invokes = new List<Call> ();
+		internal static List<Tuple<MonoBehaviour, IEnumerator>> routines = new List<Tuple<MonoBehaviour, IEnumerator>> ();
+		internal static AsyncOperation loading;
+
+		public static void Run (float seconds) {
+			for (int n = (int)Math.Round (seconds / frameLength); n > 0; n--) {
+				Frame ();
+			}
+		}
+
+		static void Frame () {
+			Time.deltaTime = frameLength * Time.timeScale;
+			Time.time += Time.deltaTime;
+			var scripts = Object.FindObjectsOfType<MonoBehaviour> ();
+			foreach (var b in scripts.Where (b => !b.started)) {
+				b.started = true;
+				b.SendMessage ("Start");
+			}
+			foreach (var b in scripts.Where (b => b.alive)) {
+				b.SendMessage ("Update");
+			}
+			for (Call c; (c = invokes.Where (i => i.due <= Time.time + 0.0001f).OrderBy (i => i.due).FirstOrDefault ()) != null;) {
+				invokes.Remove (c);
+				if (!c.target.gameObject.destroyed) {
+					c.target.SendMessage (c.method);
+					if (c.repeat > 0 && !c.target.gameObject.destroyed) {
+						c.due += c.repeat;
+						invokes.Add (c);
+					}
+				}
+			}
+			routines.RemoveAll (r => r.Item1.gameObject.destroyed || !r.Item2.MoveNext ());
+			if (loading != null && --loading.frames == 0) {
+				loading.isDone = true;
+				SceneManager.LoadScene (loading.sceneName);
+			}
+		}
+	}
+
+	public class AsyncOperation {
+		public bool allowSceneActivation;
+		public bool isDone;
+		internal string sceneName;
+		internal int frames = 5;
+	}
+
+	public static class Time {
+		public static float timeScale = 1f;
+		public static float deltaTime;
+		public static float time;
+	}
+
+	public static class Mathf {
+		public static float Lerp (float a, float b, float t) {
+			return a + (b - a) * Math.Clamp (t, 0f, 1f);
+		}
+	}
+
+	public static class PlayerPrefs {
+
+		static Dictionary<string, int> ints = new Dictionary<string, int> ();
+
+		public static int GetInt (string key) {
+			return ints.GetValueOrDefault (key);
+		}
+
+		public static void SetInt (string key, int value) {
+			ints[key] = value;
+		}
+
+		public static void DeleteAll () {
+			ints.Clear ();
+		}
+	}
+
+	public static class Debug {
+		public static void Log (object message) {
+			Console.WriteLine (message);
+		}
+
+		public static void LogError (object message) {
+			Console.WriteLine ("Error: " + message);
+		}
+	}
+
+	public class AudioSource : Component {
+		public bool mute;
+		public int played;
+
+		public void Play () {
+			played++;
+		}
+	}
+
+	public class Animation : Component {
+		public int played;
+
+		public void Play () {
+			played++;
+		}
+	}
+}
+
+namespace UnityEngine.UI {
+
+	public class Image : Component {
+		float fill = 1f;
+
+		public float fillAmount { get { return fill; } set { fill = Math.Clamp (value, 0f, 1f); } }
+	}
+
+	public class Text : Component {
+		public string text = "";
+	}
+
+	public class Button : Component {
+	}
+}
+
+namespace UnityEngine.SceneManagement {
+
+	public struct Scene {
+		public string name;
+	}
+
+	public static class SceneManager {
+
+		// The stand-in's own: what builds each scene, handed in by the host as Unity reads scene files.
+		public static Dictionary<string, Action> builders = new Dictionary<string, Action> ();
+		internal static bool building;
+		static Scene active;
+
+		public static Scene GetActiveScene () {
+			return active;
+		}
+
+		public static AsyncOperation LoadSceneAsync (string sceneName) {
+			return Engine.loading = new AsyncOperation { sceneName = sceneName };
+		}
+
+		// Every object of the old scene is destroyed, so its invokes and coroutines stop.
+		public static void LoadScene (string sceneName) {
+			Engine.loading = null;
+			foreach (var o in GameObject.scene.ToList ()) {
+				Object.Destroy (o);
+			}
+			Engine.invokes.Clear ();
+			Engine.routines.Clear ();
+			active = new Scene { name = sceneName };
+			building = true;
+			builders[sceneName] ();
+			building = false;
+			foreach (var o in GameObject.scene.ToList ()) {
+				o.Wake ();
+			}
+		}
+	}
+}
