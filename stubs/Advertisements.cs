@@ -15,15 +15,11 @@ namespace UnityEngine.Advertisements {
 
 		public static bool ready = true;
 		public static ShowResult result = ShowResult.Finished;
-		public static List<string> shown = new List<string> ();
+		public static List<string> shown = new ();
 
-		public static bool IsReady (string placementId) {
-			return ready;
-		}
+		public static bool IsReady (string placementId) => ready;
 
-		public static void Show (string placementId) {
-			Show (placementId, null);
-		}
+		public static void Show (string placementId) => Show (placementId, null);
 
 		public static void Show (string placementId, ShowOptions options) {
 			shown.Add (placementId);

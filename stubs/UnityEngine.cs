@@ -13,14 +13,14 @@ namespace UnityEngine {
 	public class Object {
 
 		public static void Destroy (GameObject obj) {
-			obj.destroyed = true;
 			GameObject.scene.Remove (obj);
+			obj.components.Clear ();
 		}
 
 		public static GameObject Instantiate (GameObject original) {
 			var copy = new GameObject (original.name + "(Clone)") { activeSelf = original.activeSelf };
 			foreach (var c in original.components) {
-				copy.Attach (c.Copy ());
+				copy.Attach ((Component)c.MemberwiseClone ());
 			}
 			return copy;
 		}
@@ -32,9 +32,8 @@ namespace UnityEngine {
 
 	public class GameObject : Object {
 
-		internal static List<GameObject> scene = new List<GameObject> ();
-		internal List<Component> components = new List<Component> ();
-		internal bool destroyed;
+		internal static List<GameObject> scene = new ();
+		internal List<Component> components = new ();
 		public string name;
 		public bool activeSelf = true;
 
@@ -46,11 +45,9 @@ namespace UnityEngine {
 			}
 		}
 
-		public GameObject gameObject { get { return this; } }
+		public GameObject gameObject => this;
 
-		public T AddComponent<T> () where T : Component, new () {
-			return (T)Attach (new T ());
-		}
+		public T AddComponent<T> () where T : Component, new () => (T)Attach (new T ());
 
 		internal Component Attach (Component c) {
 			c.gameObject = this;
@@ -64,7 +61,7 @@ namespace UnityEngine {
 		}
 
 		public T[] GetComponents<T> () where T : class {
-			return destroyed ? new T[0] : components.OfType<T> ().ToArray ();
+			return components.OfType<T> ().ToArray ();
 		}
 
 		public void SetActive (bool value) {
@@ -72,42 +69,33 @@ namespace UnityEngine {
 			Wake ();
 		}
 
-		// Awake goes to each script once, when its object is active in the scene, and not while a
-		// scene is being built: its fields are wired first, as Unity reads a scene file.
+		// Awake goes once to each script of an active object in the scene, after the scene is built.
 		internal void Wake () {
-			if (!activeSelf || !scene.Contains (this) || SceneManager.building) {
-				return;
-			}
-			foreach (var b in GetComponents<MonoBehaviour> ().Where (b => !b.awoken)) {
-				b.awoken = true;
-				b.SendMessage ("Awake");
+			if (activeSelf && scene.Contains (this) && !SceneManager.building) {
+				foreach (var b in GetComponents<MonoBehaviour> ().Where (b => !b.awoken)) {
+					b.awoken = true;
+					b.SendMessage ("Awake");
+				}
 			}
 		}
 
-		public static GameObject Find (string name) {
-			return scene.Find (o => o.activeSelf && o.name == name);
-		}
+		public static GameObject Find (string name) => scene.Find (o => o.activeSelf && o.name == name);
 	}
 
 	public class Component : Object {
 
 		public GameObject gameObject;
 
-		public string name { get { return gameObject.name; } }
-
-		internal Component Copy () {
-			return (Component)MemberwiseClone ();
-		}
+		public string name => gameObject.name;
 	}
 
 	public class MonoBehaviour : Component {
 
 		internal bool awoken, started;
 
-		internal bool alive { get { return !gameObject.destroyed && gameObject.activeSelf; } }
+		internal bool destroyed => !GameObject.scene.Contains (gameObject);
 
-		// Messages are methods found by name, private ones too; what they throw is logged, and the
-		// frame goes on.
+		// Finds private messages too; what they throw is logged, and the frame goes on.
 		public void SendMessage (string methodName, object value = null) {
 			try {
 				GetType ().GetMethod (methodName, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)?.Invoke (this, value == null ? null : new[] { value });
@@ -116,29 +104,28 @@ namespace UnityEngine {
 			}
 		}
 
-		public void Invoke (string methodName, float time) {
-			InvokeRepeating (methodName, time, 0);
-		}
+		public void Invoke (string methodName, float time) => InvokeRepeating (methodName, time, 0);
 
 		public void InvokeRepeating (string methodName, float time, float repeatRate) {
-			Engine.invokes.Add (new Engine.Call { target = this, method = methodName, due = Time.time + time, repeat = repeatRate });
+			Engine.invokes.Add (new Engine.Call { target = this, method = methodName, due = Engine.now + time, repeat = repeatRate });
 		}
 
 		public void StartCoroutine (IEnumerator routine) {
 			if (routine.MoveNext ()) {
-				Engine.routines.Add (Tuple.Create (this, routine));
+				Engine.routines.Add ((this, routine));
 			}
 		}
 	}
 
-	// The stand-in's own: runs frames of a fixed length, as the engine's player loop does.
+	// The stand-in's own: runs frames of a fixed length.
 	public static class Engine {
 
 		public const float frameLength = 0.02f;
-		internal class Call { public MonoBehaviour target; public string method; public float due, repeat; }
-		internal static List<Call> invokes = new List<Call> ();
-		internal static List<Tuple<MonoBehaviour, IEnumerator>> routines = new List<Tuple<MonoBehaviour, IEnumerator>> ();
+		internal class Call { public MonoBehaviour target; public string method; public double due; public float repeat; }
+		internal static List<Call> invokes = new ();
+		internal static List<(MonoBehaviour, IEnumerator)> routines = new ();
 		internal static AsyncOperation loading;
+		internal static double now;
 
 		public static void Run (float seconds) {
 			for (int n = (int)Math.Round (seconds / frameLength); n > 0; n--) {
@@ -148,26 +135,25 @@ namespace UnityEngine {
 
 		static void Frame () {
 			Time.deltaTime = frameLength * Time.timeScale;
-			Time.time += Time.deltaTime;
+			now += Time.deltaTime;
 			var scripts = Object.FindObjectsOfType<MonoBehaviour> ();
 			foreach (var b in scripts.Where (b => !b.started)) {
 				b.started = true;
 				b.SendMessage ("Start");
 			}
-			foreach (var b in scripts.Where (b => b.alive)) {
+			foreach (var b in scripts.Where (b => !b.destroyed && b.gameObject.activeSelf)) {
 				b.SendMessage ("Update");
 			}
-			for (Call c; (c = invokes.Where (i => i.due <= Time.time + 0.0001f).OrderBy (i => i.due).FirstOrDefault ()) != null;) {
-				invokes.Remove (c);
-				if (!c.target.gameObject.destroyed) {
+			for (Call c; (c = invokes.Where (i => i.due <= now + 0.0001).OrderBy (i => i.due).FirstOrDefault ()) != null;) {
+				if (!c.target.destroyed) {
 					c.target.SendMessage (c.method);
-					if (c.repeat > 0 && !c.target.gameObject.destroyed) {
-						c.due += c.repeat;
-						invokes.Add (c);
-					}
+				}
+				c.due += c.repeat;
+				if (c.repeat == 0 || c.target.destroyed) {
+					invokes.Remove (c);
 				}
 			}
-			routines.RemoveAll (r => r.Item1.gameObject.destroyed || !r.Item2.MoveNext ());
+			routines.RemoveAll (r => r.Item1.destroyed || !r.Item2.MoveNext ());
 			if (loading != null && --loading.frames == 0) {
 				loading.isDone = true;
 				SceneManager.LoadScene (loading.sceneName);
@@ -185,57 +171,40 @@ namespace UnityEngine {
 	public static class Time {
 		public static float timeScale = 1f;
 		public static float deltaTime;
-		public static float time;
 	}
 
 	public static class Mathf {
-		public static float Lerp (float a, float b, float t) {
-			return a + (b - a) * Math.Clamp (t, 0f, 1f);
-		}
+		public static float Lerp (float a, float b, float t) => a + (b - a) * Math.Clamp (t, 0f, 1f);
 	}
 
 	public static class PlayerPrefs {
 
-		static Dictionary<string, int> ints = new Dictionary<string, int> ();
+		static Dictionary<string, int> ints = new ();
 
-		public static int GetInt (string key) {
-			return ints.GetValueOrDefault (key);
-		}
+		public static int GetInt (string key) => ints.GetValueOrDefault (key);
 
-		public static void SetInt (string key, int value) {
-			ints[key] = value;
-		}
+		public static void SetInt (string key, int value) => ints[key] = value;
 
-		public static void DeleteAll () {
-			ints.Clear ();
-		}
+		public static void DeleteAll () => ints.Clear ();
 	}
 
 	public static class Debug {
-		public static void Log (object message) {
-			Console.WriteLine (message);
-		}
+		public static void Log (object message) => Console.WriteLine (message);
 
-		public static void LogError (object message) {
-			Console.WriteLine ("Error: " + message);
-		}
+		public static void LogError (object message) => Console.WriteLine ("Error: " + message);
 	}
 
 	public class AudioSource : Component {
 		public bool mute;
 		public int played;
 
-		public void Play () {
-			played++;
-		}
+		public void Play () => played++;
 	}
 
 	public class Animation : Component {
 		public int played;
 
-		public void Play () {
-			played++;
-		}
+		public void Play () => played++;
 	}
 }
 
@@ -263,34 +232,25 @@ namespace UnityEngine.SceneManagement {
 
 	public static class SceneManager {
 
-		// The stand-in's own: what builds each scene, handed in by the host as Unity reads scene files.
-		public static Dictionary<string, Action> builders = new Dictionary<string, Action> ();
+		// The stand-in's own: what builds each scene, handed in by the host.
+		public static Dictionary<string, Action> builders = new ();
 		internal static bool building;
 		static Scene active;
 
-		public static Scene GetActiveScene () {
-			return active;
-		}
+		public static Scene GetActiveScene () => active;
 
-		public static AsyncOperation LoadSceneAsync (string sceneName) {
-			return Engine.loading = new AsyncOperation { sceneName = sceneName };
-		}
+		public static AsyncOperation LoadSceneAsync (string sceneName) => Engine.loading = new AsyncOperation { sceneName = sceneName };
 
-		// Every object of the old scene is destroyed, so its invokes and coroutines stop.
 		public static void LoadScene (string sceneName) {
-			Engine.loading = null;
-			foreach (var o in GameObject.scene.ToList ()) {
-				Object.Destroy (o);
-			}
+			GameObject.scene.ToList ().ForEach (Object.Destroy);
 			Engine.invokes.Clear ();
 			Engine.routines.Clear ();
+			Engine.loading = null;
 			active = new Scene { name = sceneName };
 			building = true;
 			builders[sceneName] ();
 			building = false;
-			foreach (var o in GameObject.scene.ToList ()) {
-				o.Wake ();
-			}
+			GameObject.scene.ToList ().ForEach (o => o.Wake ());
 		}
 	}
 }
