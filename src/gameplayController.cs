@@ -47,8 +47,11 @@ public class gameplayController : MonoBehaviour {
 
 	void Awake()
 	{
-		// The stored level is 1-based; this runs in Awake, before Start sets a stored 0 to 1, so a
-		// 0 here indexes -1.
+		if (PlayerPrefs.GetInt (levelToLoadPreferences) == 0) {
+
+			PlayerPrefs.SetInt (levelToLoadPreferences, 1);
+		}
+
 		Instantiate (levelsPrefabs[PlayerPrefs.GetInt(levelToLoadPreferences)-1]);
 
 
@@ -94,11 +97,6 @@ public class gameplayController : MonoBehaviour {
 		PlayerPrefs.SetInt (soundMusicExitPreference, 0);
 		addsGameObject = GameObject.Find ("ads");
 		Time.timeScale = 1f;
-
-		if (PlayerPrefs.GetInt (levelToLoadPreferences) == 0) {
-
-			PlayerPrefs.SetInt (levelToLoadPreferences, 1);
-		}
 
 		// Full time for this level; the timer counts down from here and the ratio below is
 		// measured against it.

@@ -62,16 +62,19 @@ public class GameTests {
 	}
 
 	[Fact]
-	public void LevelStartBuildsTheStoredLevelWithItsFullTime () {
+	public void LevelStartBuildsTheStoredLevelWithItsFullTimeAndPlaysLevelOneForZero () {
 		PlayerPrefs.SetInt ("somuexprefs", 1);
 		Time.timeScale = 0f;
-		Host.Start (3, "gameplay");
+		Host.Start (0, "gameplay");
 		Do ("wait 0.02");
-		Assert.NotNull (GameObject.Find ("level 3(Clone)"));
-		Assert.Equal (50f, TimeLeft, 1);
+		Assert.NotNull (GameObject.Find ("level 1(Clone)"));
+		Assert.Equal (1, Pref ("letoloPrefs"));
+		Assert.Equal (30f, TimeLeft, 1);
 		Assert.True (Get<AudioSource> ("buzzer").mute);
 		Assert.Equal (0, Pref ("somuexprefs"));
 		Assert.Equal (1f, Time.timeScale);
+		Do ("wait 2");
+		Assert.NotNull (GameObject.Find ("tutorial 1"));
 	}
 
 	[Fact]
