@@ -145,8 +145,7 @@ public class gameplayController : MonoBehaviour {
 	public void addingTime(){
 		// Adds one fifth of the level's full time, capped at the full time, e.g. 60 s level: 50 s
 		// becomes 60 s, not 62 s.
-		float a = levelTimers[PlayerPrefs.GetInt(levelToLoadPreferences)-1] / 5;
-		currentLevelTimer += a;
+		currentLevelTimer += levelTimers[PlayerPrefs.GetInt(levelToLoadPreferences)-1] / 5;
 		if(currentLevelTimer > levelTimers[PlayerPrefs.GetInt(levelToLoadPreferences)-1] ){
 			currentLevelTimer = levelTimers [PlayerPrefs.GetInt (levelToLoadPreferences) - 1];
 		}
@@ -312,9 +311,7 @@ public class gameplayController : MonoBehaviour {
 		case ShowResult.Finished:
 			Debug.Log("The ad was successfully shown.");
 
-			int rewward = PlayerPrefs.GetInt (rewardedVideoPrefs);
-
-			if (rewward == 1) {
+			if (PlayerPrefs.GetInt (rewardedVideoPrefs) == 1) {
 
 				PlayerPrefs.SetInt (soundMusicExitPreference, 0);
 
