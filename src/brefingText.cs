@@ -11,7 +11,7 @@ public class brefingText : MonoBehaviour {
 
 	public Text brefingTextGameObject;
 
-	string tempString;
+	string typedText;
 	int i;
 
 	public GameObject typingsound;
@@ -46,12 +46,12 @@ public class brefingText : MonoBehaviour {
 		// muted and the whole object is destroyed, which also stops the repeating invoke.
 		if (i < brefingtext.Length) {
 
-			tempString += brefingtext [i];
+			typedText += brefingtext [i];
 
 			i++;
 
 
-			brefingTextGameObject.text = tempString;
+			brefingTextGameObject.text = typedText;
 		} else {
 			typingsound.gameObject.GetComponent<AudioSource> ().mute = true;
 			Destroy (this.gameObject);
