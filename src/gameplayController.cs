@@ -39,7 +39,7 @@ public class gameplayController : MonoBehaviour {
 
 	public GameObject footstepsAudioGameobject;
 
-	GameObject addsGameObject;
+	GameObject adsGameObject;
 
 	AsyncOperation async; // Used to store a reference to the Async loadi
 
@@ -95,7 +95,7 @@ public class gameplayController : MonoBehaviour {
 		// Cleared at start and set to 1 when a win or loss panel appears, and cleared again on
 		// revive.
 		PlayerPrefs.SetInt (soundMusicExitPreference, 0);
-		addsGameObject = GameObject.Find ("ads");
+		adsGameObject = GameObject.Find ("ads");
 		Time.timeScale = 1f;
 
 		// Full time for this level; the timer counts down from here and the ratio below is
@@ -151,13 +151,13 @@ public class gameplayController : MonoBehaviour {
 		}
 	}
 
-	public void gamePlayButtonClicks(Button B){
+	public void gamePlayButtonClicks(Button button){
 
 		buttonClickSound.gameObject.GetComponent<AudioSource> ().Play ();
 
 		// Dispatch is by the button's object name, so renaming a button in the scene breaks its
 		// action.
-		switch (B.name) 
+		switch (button.name) 
 		{
 		case "home":
 
