@@ -12,7 +12,7 @@ public class DemoScript : MonoBehaviour {
 	public GameObject loadingPanel;
 	public GameObject buttonClickSound;
 
-	AsyncOperation async; // Used to store a reference to the Async loadi
+	AsyncOperation async; // Used to store a reference to the Async load
 
 	public Image loadimg;
 

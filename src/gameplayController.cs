@@ -41,7 +41,7 @@ public class gameplayController : MonoBehaviour {
 
 	GameObject adsGameObject;
 
-	AsyncOperation async; // Used to store a reference to the Async loadi
+	AsyncOperation async; // Used to store a reference to the Async load
 
 	public Image loadimg;
 
