@@ -13,40 +13,35 @@ public class AdsManager : MonoBehaviour {
 
 	public void OnHomeButton(){
 
-		if (Advertisement.IsReady ("video")) {
-			Advertisement.Show ("video");
-		}
+		ShowInterstitial ();
 	}
 
 	public void OnReplayButton(){
 
-		if (Advertisement.IsReady ("video")) {
-			Advertisement.Show ("video");
-		}
+		ShowInterstitial ();
 	}
 
 	public void OnGamePause(){
 
-		if (Advertisement.IsReady ("video")) {
-			Advertisement.Show ("video");
-		}
+		ShowInterstitial ();
 	}
 
 	public void OnNextButton(){
 
-		if (Advertisement.IsReady ("video")) {
-			Advertisement.Show ("video");
-		}
+		ShowInterstitial ();
 	}
 
 	public void OnGameComplete(){
 
-		if (Advertisement.IsReady ("video")) {
-			Advertisement.Show ("video");
-		}
+		ShowInterstitial ();
 	}
 
 	public void OnGameFail(){
+
+		ShowInterstitial ();
+	}
+
+	void ShowInterstitial(){
 
 		if (Advertisement.IsReady ("video")) {
 			Advertisement.Show ("video");
